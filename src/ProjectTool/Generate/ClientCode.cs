@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using ProjectHelper.Generate.TS;
 using JsonConfig;
 using JsonConfig.Item;
-using JsonConfig.Const;
 using JsonConfig.Enum;
 using PT = ProtocolAnalyzer;
 using PC = ProtocolAnalyzer.Spec;
@@ -27,8 +26,8 @@ namespace ProjectHelper.Generate
             setting.AppConfig = appConfig;
 
             //协议
-            //协议类型为用户自定义
-            if (appConfig.ProtoType == ProtoType.USER_DEFINE)
+            //协议类型为protobuf
+            if (appConfig.ProtoType == ProtoType.PROTOBUF)
             {
                 setting.ProtoMapping = new JsonConfig.ProtoMapping(appConfig.ProtoMaping);
             }
@@ -38,8 +37,8 @@ namespace ProjectHelper.Generate
 
             string pDir = Path.GetFullPath(setting.AppConfig.ProtoDir);
 
-            //协议类型为用户自定义
-            if (appConfig.ProtoType == ProtoType.USER_DEFINE)
+            //协议类型为protobuf
+            if (appConfig.ProtoType == ProtoType.PROTOBUF)
             {
                 foreach (JsonConfig.Item.ProtoMapping pm in setting.ProtoMapping.MappingList)
                 {
@@ -59,7 +58,7 @@ namespace ProjectHelper.Generate
                     }
                 }
             }
-            //协议类型为protobuf
+            //协议类型为用户自定义
             else
             {
                 PC.ProtocolDoc pDoc = new PC.ProtocolDoc(pDir, appConfig, false);

@@ -7,7 +7,6 @@ using ProjectHelper.Generate.Database;
 using ProjectHelper.Generate.Enum;
 using JsonConfig;
 using JsonConfig.Item;
-using JsonConfig.Const;
 using JsonConfig.Enum;
 using PT = ProtocolAnalyzer;
 using PC = ProtocolAnalyzer.Spec;
@@ -29,8 +28,8 @@ namespace ProjectHelper.Generate
             setting.AppConfig = appConfig;
 
             //协议
-            //协议类型为用户自定义
-            if (appConfig.ProtoType == ProtoType.USER_DEFINE)
+            //协议类型为protobuf
+            if (appConfig.ProtoType == ProtoType.PROTOBUF)
             {
                 setting.ProtoMapping = new JsonConfig.ProtoMapping(appConfig.ProtoMaping);
             }
@@ -40,8 +39,8 @@ namespace ProjectHelper.Generate
 
             string pDir = Path.GetFullPath(setting.AppConfig.ProtoDir);
             
-            //协议类型为用户自定义
-            if (appConfig.ProtoType == ProtoType.USER_DEFINE)
+            //协议类型为protobuf
+            if (appConfig.ProtoType == ProtoType.PROTOBUF)
             {
                 foreach (JsonConfig.Item.ProtoMapping pm in setting.ProtoMapping.MappingList)
                 {
@@ -61,7 +60,7 @@ namespace ProjectHelper.Generate
                     }
                 }
             }
-            //协议类型为protobuf
+            //协议类型为用户自定义
             else
             {
                 PC.ProtocolDoc pDoc = new PC.ProtocolDoc(pDir, appConfig, false);

@@ -4,7 +4,6 @@ using System.Linq;
 using ProtocolAnalyzer.Spec;
 using ProtocolAnalyzer.Enum;
 using JsonConfig.Enum;
-using JsonConfig.App;
 using ProtocolAnalyzer;
 using System.Collections.Concurrent;
 
@@ -12,11 +11,11 @@ namespace ProjectHelper.Generate.Router
 {
     internal class RouterEncode
     {
-        public static void Start(ProjectHelper.CodeSetting setting)
+        public static void Start(CodeSetting setting)
         {
             var writer = new Writer(setting.AppConfig.RouterCodeDir, "router_encode.erl");
             GenerateHeader(setting, writer);
-            if (setting.AppConfig.ProtoType == ProtocolType.PROTOBUF)
+            if (setting.AppConfig.ProtoType == ProtoType.PROTOBUF)
             {
                 GenerateApi2(setting, writer);
             }
@@ -30,7 +29,7 @@ namespace ProjectHelper.Generate.Router
 
             writer.Close();
         }
-        private static void GenerateHeader(ProjectHelper.CodeSetting setting, Writer writer)
+        private static void GenerateHeader(CodeSetting setting, Writer writer)
         {
             writer.WriteLine("%%--------------------------------------------------------------------------------------------------------------");
             writer.WriteLine("%% Author : developer@mail.example");
@@ -48,7 +47,7 @@ namespace ProjectHelper.Generate.Router
         /// <summary>
         /// 生成Api转码代码
         /// </summary>
-        private static void GenerateApi(ProjectHelper.CodeSetting setting, Writer writer)
+        private static void GenerateApi(CodeSetting setting, Writer writer)
         {
             writer.WriteLine();
             writer.WriteLine("%%--------------------------------------------------------------------------------------------------------------");
@@ -64,7 +63,7 @@ namespace ProjectHelper.Generate.Router
             writer.WriteLine("api (_, _, _) -> ");
             writer.WriteLine("exit(nonexistent_api).", 1);
         }
-        private static void GenerateApi(ProjectHelper.CodeSetting setting, Writer writer, bool zeroOut)
+        private static void GenerateApi(CodeSetting setting, Writer writer, bool zeroOut)
         {
             foreach (var pair in setting.ProtoDoc.ModList)
             {
@@ -141,7 +140,7 @@ namespace ProjectHelper.Generate.Router
         /// <summary>
         /// 生成Api转码代码 Api2
         /// </summary>
-        private static void GenerateApi2(ProjectHelper.CodeSetting setting, Writer writer)
+        private static void GenerateApi2(CodeSetting setting, Writer writer)
         {
             writer.WriteLine();
             writer.WriteLine("%%--------------------------------------------------------------------------------------------------------------");
@@ -157,7 +156,7 @@ namespace ProjectHelper.Generate.Router
             writer.WriteLine("api (_, _, _) -> ");
             writer.WriteLine("exit(nonexistent_api).", 1);
         }
-        private static void GenerateApi2(ProjectHelper.CodeSetting setting, Writer writer, bool zeroOut)
+        private static void GenerateApi2(CodeSetting setting, Writer writer, bool zeroOut)
         {
             foreach (var value in setting.ProtoMapping.MappingList)
             {
@@ -196,7 +195,7 @@ namespace ProjectHelper.Generate.Router
         /// <summary>
         /// 生成Class转码代码
         /// </summary>
-        private static void GenerateClass(ProjectHelper.CodeSetting setting, Writer writer)
+        private static void GenerateClass(CodeSetting setting, Writer writer)
         {
             writer.WriteLine();
             writer.WriteLine("%%--------------------------------------------------------------------------------------------------------------");
@@ -248,7 +247,7 @@ namespace ProjectHelper.Generate.Router
         /// <summary>
         /// 生成Value转码代码
         /// </summary>
-        private static void GenerateValue(ProjectHelper.CodeSetting setting, Writer writer)
+        private static void GenerateValue(CodeSetting setting, Writer writer)
         {
             writer.WriteLine();
             writer.WriteLine("%%--------------------------------------------------------------------------------------------------------------");

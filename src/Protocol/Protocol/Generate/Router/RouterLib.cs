@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using JsonConfig.Enum;
 using JsonConfig.Item;
-using JsonConfig;
 using ProtocolAnalyzer;
 using ProtocolAnalyzer.Spec;
 
@@ -25,7 +24,7 @@ namespace ProjectHelper.Generate.Router
             //写头
             GenerateHeader(setting,writer);
             //生成取MFId
-            if (setting.AppConfig.ProtoType == ProtoType.USER_DEFINE)
+            if (setting.AppConfig.ProtoType == ProtoType.PROTOBUF)
             {
                 GenerateMFId2(setting, writer);
                 GenerateMFName2(setting, writer);

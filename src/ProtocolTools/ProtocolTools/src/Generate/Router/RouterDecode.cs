@@ -12,7 +12,7 @@ namespace ProjectHelper.Generate.Router
 		{
 			Writer writer = new Writer(setting.AppConfig.RouterCodeDir, "router_decode.erl");
 			GenerateHeader(setting, writer);
-			if(setting.AppConfig.ProtoType == ProtoType.JSON)
+			if(setting.AppConfig.ProtoType == JsonConfig.Enum.ProtoType.PROTOBUF)
 			{
 				GenerateApi2(setting, writer);
 			}
