@@ -38,10 +38,12 @@ INSERT INTO sign_item VALUES (1, 'sword', 101, '剑'), (2, 'shield', 102, '盾')
                 Assert.Contains("api(login, login, _Bin0) ->", decode);
                 Assert.Contains("{TypeOf_hero,_Bin2} = class(login,hero,_Bin1,typeof),", decode);
                 Assert.Contains("{TypeOf_weapon,_Bin2} = class(bag,item,_Bin1,typeof),", decode);
+                Assert.Contains("-export([value/2]).", decode);
                 string encode = folder.Read("router/router_encode.erl");
                 Assert.Contains("api (login, heartbeat) ->", encode);
                 Assert.Contains("{ListBin_items,ListLen_items} = class(bag,item,List_items,list),", encode);
                 Assert.Contains("class(bag, item, Arg) ->", encode);
+                Assert.Contains("-export([class/4]).", encode);
                 string lib = folder.Read("router/router_lib.erl");
                 Assert.Contains("mfid (login, login) -> 1001;", lib);
                 Assert.Contains("mfname (2002) -> {bag,clear};", lib);
@@ -64,7 +66,12 @@ INSERT INTO sign_item VALUES (1, 'sword', 101, '剑'), (2, 'shield', 102, '盾')
                 Assert.Contains("Result = login:decode_msg(_Bin0,login_req),", decode);
                 Assert.Contains("api(login, heartbeat, _Bin0) ->", decode);
                 Assert.DoesNotContain("decode_msg(_Bin0,)", decode);
+                //没有生成 class/value 函数,也不导出
+                Assert.DoesNotContain("-export([class/4]).", decode);
+                Assert.DoesNotContain("-export([value/2]).", decode);
                 string encode = folder.Read("router/router_encode.erl");
+                Assert.DoesNotContain("-export([class/4]).", encode);
+                Assert.DoesNotContain("-export([value/2]).", encode);
                 Assert.Contains("api (login, login, Arg) ->", encode);
                 Assert.Contains("Bin = login:encode_msg(Arg),", encode);
                 Assert.Contains("1001:16/unsigned,", encode);

@@ -40,8 +40,11 @@ namespace ProjectHelper.Generate.Router
             writer.WriteLine();
             writer.WriteLine("-export([api/2]).\t\t\t\t%%-----Api转码");
             writer.WriteLine("-export([api/3]).\t\t\t\t%%-----Api转码");
-            writer.WriteLine("-export([class/4]).\t\t\t\t%%-----Class转码");
-            writer.WriteLine("-export([value/2]).\t\t\t\t%%-----Value转码");
+            if (setting.AppConfig.ProtoType != ProtoType.PROTOBUF)
+            {
+                writer.WriteLine("-export([class/4]).\t\t\t\t%%-----Class转码");
+                writer.WriteLine("-export([value/2]).\t\t\t\t%%-----Value转码");
+            }
 
         }
         /// <summary>

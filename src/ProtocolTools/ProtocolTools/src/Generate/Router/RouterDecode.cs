@@ -36,8 +36,11 @@ namespace ProjectHelper.Generate.Router
 			writer.WriteLine("-module(router_decode).");
 			writer.WriteLine();
 			writer.WriteLine("-export([api/3]).\t\t\t\t%%-----Api解码");
-			writer.WriteLine("-export([class/4]).\t\t\t\t%%-----Class解码");
-			writer.WriteLine("-export([value/2]).\t\t\t\t%%-----Value解码");
+			if(setting.AppConfig.ProtoType != JsonConfig.Enum.ProtoType.PROTOBUF)
+			{
+				writer.WriteLine("-export([class/4]).\t\t\t\t%%-----Class解码");
+				writer.WriteLine("-export([value/2]).\t\t\t\t%%-----Value解码");
+			}
 		}
 
 		//generate--------------------------------------------------------------------------------
