@@ -35,6 +35,7 @@ namespace ProjectHelper
                     {
                         Application.Exit();
                     }
+                    GC.KeepAlive(instance);
                 }
                 catch(Exception e)
                 {

@@ -71,6 +71,12 @@ namespace ProjectTool.Tests
                 doc = new ProtocolDoc(dir, null, false);
                 Assert.False(doc.Result.Finish);
                 Assert.Contains("bag.txt,第2行", doc.Result.Msg);
+
+                //循环继承
+                folder.WriteDoc("bag.txt", "class a : b\nclass b : a\nint id\n");
+                doc = new ProtocolDoc(dir, null, false);
+                Assert.False(doc.Result.Finish);
+                Assert.Contains("循环继承", doc.Result.Msg);
             }
         }
     }

@@ -1,5 +1,6 @@
 using System;
 using JsonConfig;
+using JsonConfig.Enum;
 using ProjectHelper.Generate;
 using Xunit;
 
@@ -75,10 +76,32 @@ INSERT INTO sign_item VALUES (1, 'sword', 101, '剑'), (2, 'shield', 102, '盾')
                 Assert.Contains("api (login, login, Arg) ->", encode);
                 Assert.Contains("Bin = login:encode_msg(Arg),", encode);
                 Assert.Contains("1001:16/unsigned,", encode);
+                //没有返回消息的接口也有 api/2
+                Assert.Contains("api (login, heartbeat) ->\n\t<<\n\t\t1002:16/unsigned\n\t>>;", encode.Replace("\r\n", "\n"));
                 string lib = folder.Read("router/router_lib.erl");
                 Assert.Contains("mfname (1002) -> {login, heartbeat};", lib);
                 Assert.Contains("{_Result,NewState} = api_login:heartbeat(State),", lib);
                 Assert.Contains("OutBin = router_encode:api(login,login,_Result),", lib);
+            }
+        }
+
+        [Fact]
+        public void ByteApiIdIsUnsigned()
+        {
+            using (TestFolder folder = new TestFolder())
+            {
+                AppConfig config = folder.Config("PROTOBUF", "{}", @"[{""id"": 200, ""api"": ""login:login"", ""in"": ""login_req""}]");
+                config.ApiSupport = ApiSupport.BYTE;
+                ServerCode.Start(config);
+                string lib = folder.Read("router/router_lib.erl");
+                Assert.Contains("request (<<200:8/unsigned,_Args0/binary>>, State) ->", lib);
+                Assert.Contains("mfargs (<<Api:8/unsigned,Args0/binary>>) ->", lib);
+
+                folder.WriteDoc("login.txt", "api 200 login\n");
+                config = folder.Config("USER_DEFINE");
+                config.ApiSupport = ApiSupport.BYTE;
+                ServerCode.Start(config);
+                Assert.Contains("request (<<200:8/unsigned,_Args0/binary>>, State) ->", folder.Read("router/router_lib.erl"));
             }
         }
 
@@ -93,6 +116,8 @@ INSERT INTO sign_item VALUES (1, 'sword', 101, '剑'), (2, 'shield', 102, '盾')
 
                 //忽略初始化:player_*_log 与 ingore
                 Assert.Contains("is_ingore (player_item_log) -> true;", lib);
+                //没有主键但保留的表:主键列表与主键记录为空
+                Assert.Contains("pk_column_pos_list (player_item_log) -> [];", lib);
                 Assert.Contains("is_ingore (global_config) -> true;", lib);
                 //没有主键的表被去掉
                 Assert.DoesNotContain("no_key", lib);
@@ -108,6 +133,7 @@ INSERT INTO sign_item VALUES (1, 'sword', 101, '剑'), (2, 'shield', 102, '盾')
                 string hrl = folder.Read("hrl/database.hrl");
                 Assert.Contains("-define(ITEM_SWORD,101).", hrl);
                 Assert.Contains("%%-----物品 - 盾", hrl);
+                Assert.Contains("-record(pk_player_item_log,{}).", hrl);
             }
         }
 

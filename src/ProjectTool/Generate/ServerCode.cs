@@ -222,8 +222,9 @@ namespace ProjectHelper.Generate
                 }
             }
 
-            //关闭读取
+            //关闭读取与连接
             result.Close();
+            conn.Close();
 
 
             /*验证配置*/

@@ -35,6 +35,10 @@ namespace ProtocolAnalyzer.Spec
         /// 被引用的类:模块.类名 -> 位置
         /// </summary>
         private List<KeyValuePair<string, string>> _RefList = new List<KeyValuePair<string, string>>();
+        /// <summary>
+        /// 正在继承父类字段的类
+        /// </summary>
+        private List<ProtocolClass> _InheritList = new List<ProtocolClass>();
 
         /// <summary>
         /// 分析协议目录,错误写入Result
@@ -244,6 +248,11 @@ namespace ProtocolAnalyzer.Spec
         /// </summary>
         private void InheritData(ProtocolClass cls, List<ProtocolClass> doneList)
         {
+            string key = cls.ModName + "." + cls.Name;
+            if (_InheritList.Contains(cls))
+            {
+                throw new Exception(_ClassWhereList[key] + ",类:" + key + "循环继承 !!");
+            }
             if (doneList.Contains(cls))
             {
                 return;
@@ -252,7 +261,9 @@ namespace ProtocolAnalyzer.Spec
             if (cls.PClassName != null)
             {
                 ProtocolClass parent = ClassList[cls.PModName + "." + cls.PClassName];
+                _InheritList.Add(cls);
                 InheritData(parent, doneList);
+                _InheritList.Remove(cls);
                 Dictionary<string, ProtocolData> dataList = new Dictionary<string, ProtocolData>(parent.DataList);
                 foreach (KeyValuePair<string, ProtocolData> pair in cls.DataList)
                 {

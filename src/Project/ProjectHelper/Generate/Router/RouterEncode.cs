@@ -192,6 +192,22 @@ namespace ProjectHelper.Generate.Router
                     writer.WriteLine(">>;", 1);
                     writer.WriteLine();
                 }
+                else
+                {
+                    writer.WriteLine("api (" + item[0] + ", " + item[1] + ") ->");
+                    writer.WriteLine("<<", 1);
+                    //添加Api代码
+                    switch (setting.AppConfig.ApiSupport)
+                    {
+                        case ApiSupport.BYTE: writer.WriteLine(value.Id + ":8/unsigned", 2); break;
+                        case ApiSupport.SBYTE: writer.WriteLine(value.Id + ":8/signed", 2); break;
+                        case ApiSupport.SHORT: writer.WriteLine(value.Id + ":16/signed", 2); break;
+                        case ApiSupport.USHORT: writer.WriteLine(value.Id + ":16/unsigned", 2); break;
+                        case ApiSupport.INT: writer.WriteLine(value.Id + ":32/signed", 2); break;
+                    }
+                    writer.WriteLine(">>;", 1);
+                    writer.WriteLine();
+                }
             }
         }
 

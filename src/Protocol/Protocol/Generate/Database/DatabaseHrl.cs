@@ -79,6 +79,11 @@ namespace ProjectHelper.Generate.Database
                             writer.Write(key + ",");
                         }
                     }
+                    //没有主键
+                    if (j == 0)
+                    {
+                        writer.Write("})."); writer.EndLine();
+                    }
                 }
                 writer.WriteLine("-record(");
                 writer.WriteLine(entry.Key + ",", 1);

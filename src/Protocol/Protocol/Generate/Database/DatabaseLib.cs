@@ -324,6 +324,11 @@ namespace ProjectHelper.Generate.Database
                         writer.Write(entry.Value.ColumnList[key].Position + ",");
                     }
                 }
+                //没有主键
+                if (count == 0)
+                {
+                    writer.Write("];");
+                }
                 writer.EndLine();
             }
             writer.WriteLine("pk_column_pos_list (_) -> exit(nonexistent_table).");

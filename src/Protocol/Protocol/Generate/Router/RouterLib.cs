@@ -81,10 +81,10 @@ namespace ProjectHelper.Generate.Router
                     switch (setting.AppConfig.ApiSupport)
                     {
                         case ApiSupport.BYTE:
-                            writer.WriteLine("request (<<"+protocolApi.Id+":8/signed,_Args0/binary>>, State) ->");
+                            writer.WriteLine("request (<<"+protocolApi.Id+":8/unsigned,_Args0/binary>>, State) ->");
                             break;
                         case ApiSupport.SBYTE:
-                            writer.WriteLine("request (<<" + protocolApi.Id + ":8/unsigned,_Args0/binary>>, State) ->");
+                            writer.WriteLine("request (<<" + protocolApi.Id + ":8/signed,_Args0/binary>>, State) ->");
                             break;
                         case ApiSupport.SHORT:
                             writer.WriteLine("request (<<" + protocolApi.Id + ":16/signed,_Args0/binary>>, State) ->");
@@ -137,10 +137,10 @@ namespace ProjectHelper.Generate.Router
                 switch (setting.AppConfig.ApiSupport)
                 {
                     case ApiSupport.BYTE:
-                        writer.WriteLine("request (<<" + mapping.Id + ":8/signed,_Args0/binary>>, State) ->");
+                        writer.WriteLine("request (<<" + mapping.Id + ":8/unsigned,_Args0/binary>>, State) ->");
                         break;
                     case ApiSupport.SBYTE:
-                        writer.WriteLine("request (<<" + mapping.Id + ":8/unsigned,_Args0/binary>>, State) ->");
+                        writer.WriteLine("request (<<" + mapping.Id + ":8/signed,_Args0/binary>>, State) ->");
                         break;
                     case ApiSupport.SHORT:
                         writer.WriteLine("request (<<" + mapping.Id + ":16/signed,_Args0/binary>>, State) ->");
@@ -268,10 +268,10 @@ namespace ProjectHelper.Generate.Router
             switch (setting.AppConfig.ApiSupport)
             {
                 case ApiSupport.BYTE:
-                    writer.WriteLine("mfargs (<<Api:8/signed,Args0/binary>>) ->");
+                    writer.WriteLine("mfargs (<<Api:8/unsigned,Args0/binary>>) ->");
                     break;
                 case ApiSupport.SBYTE:
-                    writer.WriteLine("mfargs (<<Api:8/unsigned,Args0/binary>>) ->");
+                    writer.WriteLine("mfargs (<<Api:8/signed,Args0/binary>>) ->");
                     break;
                 case ApiSupport.SHORT:
                     writer.WriteLine("mfargs (<<Api:16/signed,Args0/binary>>) ->");
