@@ -269,7 +269,7 @@ namespace ProtocolAnalyzer.Spec
                 {
                     if (dataList.ContainsKey(pair.Key))
                     {
-                        throw new Exception(_ClassWhereList[cls.ModName + "." + cls.Name] + ",名称:" + pair.Key + "重复 !!");
+                        throw new Exception(_ClassWhereList[key] + ",名称:" + pair.Key + "重复 !!");
                     }
                     dataList.Add(pair.Key, pair.Value);
                 }
