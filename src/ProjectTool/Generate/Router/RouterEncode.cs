@@ -66,13 +66,13 @@ namespace ProjectHelper.Generate.Router
             writer.WriteLine("api (_, _, _) -> ");
             writer.WriteLine("exit(nonexistent_api).", 1);
         }
-        private static void GenerateApi(CodeSetting setting, Writer writer, bool zeroOut)
+        private static void GenerateApi(CodeSetting setting, Writer writer, bool hasOut)
         {
             foreach (var pair in setting.ProtoDoc.ModList)
             {
                 foreach (var api in pair.Value.ApiList)
                 {
-                    if (zeroOut)
+                    if (hasOut)
                     {
                         if (api.OutDataList.Count == 0)
                             continue;
@@ -159,22 +159,22 @@ namespace ProjectHelper.Generate.Router
             writer.WriteLine("api (_, _, _) -> ");
             writer.WriteLine("exit(nonexistent_api).", 1);
         }
-        private static void GenerateApi2(CodeSetting setting, Writer writer, bool zeroOut)
+        private static void GenerateApi2(CodeSetting setting, Writer writer, bool hasOut)
         {
-            foreach (var value in setting.ProtoMapping.MappingList)
+            foreach (var mapping in setting.ProtoMapping.MappingList)
             {
-                if (zeroOut)
+                if (hasOut)
                 {
-                    if (value.Out == "")
+                    if (mapping.Out == "")
                         continue;
                 }
                 else
                 {
-                    if (value.Out != "")
+                    if (mapping.Out != "")
                         continue;
                 }
-                var item = value.Api.Split(new char[] { ':' });
-                if (value.Out != "")
+                var item = mapping.Api.Split(new char[] { ':' });
+                if (mapping.Out != "")
                 {
                     writer.WriteLine("api (" + item[0] + ", " + item[1] + ", Arg) ->");
                     writer.WriteLine("Bin = " + item[0] + ":encode_msg(Arg),", 1);
@@ -182,11 +182,11 @@ namespace ProjectHelper.Generate.Router
                     //添加Api代码
                     switch (setting.AppConfig.ApiSupport)
                     {
-                        case ApiSupport.BYTE: writer.WriteLine(value.Id + ":8/unsigned,", 2); break;
-                        case ApiSupport.SBYTE: writer.WriteLine(value.Id + ":8/signed,", 2); break;
-                        case ApiSupport.SHORT: writer.WriteLine(value.Id + ":16/signed,", 2); break;
-                        case ApiSupport.USHORT: writer.WriteLine(value.Id + ":16/unsigned,", 2); break;
-                        case ApiSupport.INT: writer.WriteLine(value.Id + ":32/signed,", 2); break;
+                        case ApiSupport.BYTE: writer.WriteLine(mapping.Id + ":8/unsigned,", 2); break;
+                        case ApiSupport.SBYTE: writer.WriteLine(mapping.Id + ":8/signed,", 2); break;
+                        case ApiSupport.SHORT: writer.WriteLine(mapping.Id + ":16/signed,", 2); break;
+                        case ApiSupport.USHORT: writer.WriteLine(mapping.Id + ":16/unsigned,", 2); break;
+                        case ApiSupport.INT: writer.WriteLine(mapping.Id + ":32/signed,", 2); break;
                     }
                     writer.WriteLine("Bin/binary", 2);
                     writer.WriteLine(">>;", 1);
@@ -199,11 +199,11 @@ namespace ProjectHelper.Generate.Router
                     //添加Api代码
                     switch (setting.AppConfig.ApiSupport)
                     {
-                        case ApiSupport.BYTE: writer.WriteLine(value.Id + ":8/unsigned", 2); break;
-                        case ApiSupport.SBYTE: writer.WriteLine(value.Id + ":8/signed", 2); break;
-                        case ApiSupport.SHORT: writer.WriteLine(value.Id + ":16/signed", 2); break;
-                        case ApiSupport.USHORT: writer.WriteLine(value.Id + ":16/unsigned", 2); break;
-                        case ApiSupport.INT: writer.WriteLine(value.Id + ":32/signed", 2); break;
+                        case ApiSupport.BYTE: writer.WriteLine(mapping.Id + ":8/unsigned", 2); break;
+                        case ApiSupport.SBYTE: writer.WriteLine(mapping.Id + ":8/signed", 2); break;
+                        case ApiSupport.SHORT: writer.WriteLine(mapping.Id + ":16/signed", 2); break;
+                        case ApiSupport.USHORT: writer.WriteLine(mapping.Id + ":16/unsigned", 2); break;
+                        case ApiSupport.INT: writer.WriteLine(mapping.Id + ":32/signed", 2); break;
                     }
                     writer.WriteLine(">>;", 1);
                     writer.WriteLine();
