@@ -24,10 +24,10 @@ namespace ProjectHelper.Generate.TS
             int size = 0;
             foreach (var item in setting.ProtoDoc.ModList)
             {
-                foreach (var item2 in item.Value.ApiList)
+                foreach (var api in item.Value.ApiList)
                 {
-                    string name = (item2.ModName + "_" + item2.Name).ToUpper();
-                    writer.WriteLine(name + " = " + item2.Id + ",", 2);
+                    string name = (api.ModName + "_" + api.Name).ToUpper();
+                    writer.WriteLine(name + " = " + api.Id + ",", 2);
                     size++;
                 }
             }

@@ -45,14 +45,13 @@ namespace ProjectHelper.Generate.TS
             writer.WriteLine("switch (type) {", 3);
             foreach (var item in setting.ProtoDoc.ModList)
             {
-                foreach (var item2 in item.Value.ApiList)
+                foreach (var api in item.Value.ApiList)
                 {
-                    if (item2.OutDataList.Count > 0)
+                    if (api.OutDataList.Count > 0)
                     {
-                        string enumName = (item2.ModName + "_" + item2.Name).ToUpper();
+                        string enumName = (api.ModName + "_" + api.Name).ToUpper();
                         writer.WriteLine("case E_NetProto." + enumName + ":", 4);
-                        string name = System.Threading.Thread.CurrentThread.CurrentCulture.TextInfo.ToTitleCase(item2.Name);
-                        writer.WriteLine(TSCommon.ProtoName(item.Key) + ".recv" + TSCommon.ToTitleCase(item2.Name) + "(byte);", 5);
+                        writer.WriteLine(TSCommon.ProtoName(item.Key) + ".recv" + TSCommon.ToTitleCase(api.Name) + "(byte);", 5);
                         writer.WriteLine("break;", 5);
                     }
                 }

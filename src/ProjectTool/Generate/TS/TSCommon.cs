@@ -8,17 +8,14 @@ namespace ProjectHelper.Generate.TS
 {
     class TSCommon
     {
-        public static string ClsName(string name1, string name2)
+        public static string ClsName(string modName, string clsName)
         {
-            string name1Title = ToTitleCase(name1);
-            string name2Title = ToTitleCase(name2);
-            return "NetCls_" + name1Title + "_" + name2Title;
+            return "NetCls_" + ToTitleCase(modName) + "_" + ToTitleCase(clsName);
         }
 
         public static string ProtoName(string name)
         {
-            string nameTitle = ToTitleCase(name);
-            return "NetProto_" + nameTitle;
+            return "NetProto_" + ToTitleCase(name);
         }
 
         public static string ToTitleCase(string name)
