@@ -92,13 +92,13 @@ namespace ProjectHelper.Generate
                 }
             }
 
-            //生成Userpacket_decoder.hrl文件
+            //生成router_decode.erl文件
             RouterDecode.Start(setting);
 
-            //生成Userpacket_encoder.hrl文件
+            //生成router_encode.erl文件
             RouterEncode.Start(setting);
 
-            //生成Proto_define.hrl文件
+            //生成router_lib.erl文件
             RouterLib.Start(setting);
 
             //读取数据库表结构
@@ -163,12 +163,12 @@ namespace ProjectHelper.Generate
                 //字段信息
                 ColumnInfo column = new ColumnInfo(result.GetString("COLUMN_NAME")); 
                 column.SetType(result.GetString("DATA_TYPE"));
-                column.SetIsKey((result.GetString("COLUMN_KEY") == "PRI") ? true : false);
-                column.SetIsNull((result.GetString("IS_NULLABLE") == "NO") ? false : true);
+                column.SetIsKey(result.GetString("COLUMN_KEY") == "PRI");
+                column.SetIsNull(result.GetString("IS_NULLABLE") != "NO");
                 //若没有默认值,设置为NULL
                 column.SetDefault(result.IsDBNull(result.GetOrdinal("COLUMN_DEFAULT")) ? null : result.GetString("COLUMN_DEFAULT"));
                 column.SetPosition(result.GetString("ORDINAL_POSITION"));
-                column.SetAutoInc((result.GetString("EXTRA") == "auto_increment") ? true : false);
+                column.SetAutoInc(result.GetString("EXTRA") == "auto_increment");
                 column.SetComment((result.GetString("COLUMN_COMMENT") == "") ? null : result.GetString("COLUMN_COMMENT"));
 
                 //表与临时表转换

@@ -54,7 +54,7 @@ namespace ProjectHelper.Generate.Database
             foreach (KeyValuePair<string, TableInfo> entry in setting.TableList)
             {
                 //是否有注释
-                if (entry.Value.Comment == string.Empty || entry.Value.Comment == "")
+                if (entry.Value.Comment == "")
                 {
                     writer.WriteLine("%%-----表注释 - 无");
                 }
